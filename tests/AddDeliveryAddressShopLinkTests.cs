@@ -33,6 +33,9 @@ public class AddDeliveryAddressShopLinkTests
         return Regex.Replace(rows.Trim(), "\\s+", " ");
     }
 
+    // Every area's links, as "area shop area shop ...".
+    static string Links() => Sql("SELECT AreaLV1ID, ProductLevelID FROM delivery_addressarealvshoplink ORDER BY AreaLV1ID, ProductLevelID");
+
     string Get(string query) => http.GetStringAsync(Page + query).Result;
 
     // Opens the page and posts it back as a browser does: its hidden fields, then the given ones (ticked boxes, the control that posts).
@@ -84,7 +87,7 @@ public class AddDeliveryAddressShopLinkTests
     public void SaveReplacesTheAreasLinksWithTheTickedShops()
     {
         string html = PostText("?id=7", "chkListShopLink$0", "1", "btnAddData", "Save");
-        Assert.Equal("7 1 8 4", Sql("SELECT AreaLV1ID, ProductLevelID FROM delivery_addressarealvshoplink ORDER BY AreaLV1ID"));
+        Assert.Equal("7 1 8 4", Links());
         Assert.Contains("alert('Success.');location.replace('settingDeliveryAddress.aspx?module=lv2');", html);
     }
 
@@ -92,7 +95,7 @@ public class AddDeliveryAddressShopLinkTests
     public void SaveWithNothingTickedDeletesTheAreasLinks()
     {
         string html = PostText("?id=7", "btnAddData", "Save");
-        Assert.Equal("8 4", Sql("SELECT AreaLV1ID, ProductLevelID FROM delivery_addressarealvshoplink"));
+        Assert.Equal("8 4", Links());
         Assert.Contains("alert('Delete Shop Success.');", html);
     }
 
@@ -100,7 +103,7 @@ public class AddDeliveryAddressShopLinkTests
     public void SaveWithANonNumericIdChangesNothing()
     {
         string html = PostText("?id=x", "chkListShopLink$0", "1", "btnAddData", "Save");
-        Assert.Equal("7 2 8 4", Sql("SELECT AreaLV1ID, ProductLevelID FROM delivery_addressarealvshoplink ORDER BY AreaLV1ID"));
+        Assert.Equal("7 2 8 4", Links());
         Assert.DoesNotContain("alert(", html);
     }
 
