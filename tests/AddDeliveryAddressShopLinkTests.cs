@@ -60,6 +60,7 @@ public class AddDeliveryAddressShopLinkTests
     {
         string html = Get("?lv1ID=3&id=7");
         Assert.Contains("<a href='settingDeliveryAddress.aspx?module=lv2&lv1ID=3'>", html);
+        Assert.Contains("<a href='settingDeliveryAddress.aspx?module=lv2&lv1ID=3%27s'>", Get("?lv1ID=3's&id=7"));
         Assert.Contains(">S1:Shop One</label>", html);
         Assert.Equal(new Dictionary<string, bool> { ["1"] = false, ["2"] = true }, Boxes(html));
 

@@ -51,7 +51,7 @@ public class Preferences_addDeliveryAddressShopLink : System.Web.UI.Page
                 lv1ID = Request.QueryString.Get("lv1ID").ToString();
             }
 
-            lbBackMainPage.Text = "<a href='settingDeliveryAddress.aspx?module=lv2&lv1ID=" + lv1ID + "'>Delivery Address LV2</a>";
+            lbBackMainPage.Text = "<a href='settingDeliveryAddress.aspx?module=lv2&lv1ID=" + HttpUtility.UrlEncode(lv1ID) + "'>Delivery Address LV2</a>";
             if (Session["LangID"] != null)
             {
                 int lang=Convert.ToInt32(Session["LangID"]);
