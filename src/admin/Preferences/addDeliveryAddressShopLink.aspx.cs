@@ -54,8 +54,6 @@ public class Preferences_addDeliveryAddressShopLink : System.Web.UI.Page
             lbBackMainPage.Text = "<a href='settingDeliveryAddress.aspx?module=lv2&lv1ID=" + HttpUtility.UrlEncode(lv1ID) + "'>Delivery Address LV2</a>";
             if (Session["LangID"] != null)
             {
-                int lang=Convert.ToInt32(Session["LangID"]);
-                int st=Convert.ToInt32(Session["StaffID"]);
                 string id = "0";
                 string strQry = "";
                 DataTable dt = new DataTable();
