@@ -48,7 +48,7 @@ public class Preferences_addDeliveryAddressShopLink : System.Web.UI.Page
 
             if (Request.QueryString.Get("lv1ID") != null)
             {
-                lv1ID = Request.QueryString.Get("lv1ID").ToString();
+                lv1ID = Request.QueryString.Get("lv1ID");
             }
 
             lbBackMainPage.Text = "<a href='settingDeliveryAddress.aspx?module=lv2&lv1ID=" + HttpUtility.UrlEncode(lv1ID) + "'>Delivery Address LV2</a>";
@@ -68,7 +68,7 @@ public class Preferences_addDeliveryAddressShopLink : System.Web.UI.Page
 
                 if (Request.QueryString.Get("id") != null)
                 {
-                    id = Request.QueryString.Get("id").ToString();
+                    id = Request.QueryString.Get("id");
                 }
                 int idNumber;
                 if (!int.TryParse(id, out idNumber))
@@ -164,7 +164,7 @@ public class Preferences_addDeliveryAddressShopLink : System.Web.UI.Page
         {
             if (Request.QueryString.Get("id") != null)
             {
-                id = Request.QueryString.Get("id").ToString();
+                id = Request.QueryString.Get("id");
             }
             int idNumber;
             if (!int.TryParse(id, out idNumber))
